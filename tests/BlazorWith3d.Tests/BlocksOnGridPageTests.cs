@@ -1,10 +1,12 @@
 using System.Drawing;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using BlazorWith3d.ExampleApp.Client.HTML;
 using BlazorWith3d.ExampleApp.Client.Shared;
 using BlazorWith3d.ExampleApp.Client.Shared.Blazor;
 using BlazorWith3d.ExampleApp.Components;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Xunit;
 
@@ -19,11 +21,14 @@ public class BlocksOnGridPageTests : BunitContext
 {
     readonly IRenderedComponent<BlocksOnGridPage> _page;
     readonly BlocksOnGridHTMLComponent _renderer;
+    readonly BunitJSModuleInterop _unityModule;
 
     public BlocksOnGridPageTests()
     {
         JSInterop.SetupModule("./_content/BlazorWith3d.ExampleApp.Client.HTML/jsInterop.js")
             .Setup<RectangleF>("getBoundingClientRect", _ => true).SetResult(new RectangleF(0, 0, 500, 500));
+        _unityModule = JSInterop.SetupModule("./_content/BlazorWith3d.Unity/unityInitialization.js");
+        _unityModule.SetupVoid("initializeUnity", _ => true).SetVoidResult();
         _page = Render<BlocksOnGridPage>();
         _renderer = _page.FindComponent<BlocksOnGridHTMLComponent>().Instance;
     }
@@ -133,5 +138,17 @@ public class BlocksOnGridPageTests : BunitContext
              "InvokeRequestRaycast", "InvokeRequestScreenToWorldRay", "InvokeTriggerTestToBlazor"],
             script.Invocations.Select(i => i.Identifier));
         Assert.Equal([1, new PackableVector2(2, 3), 4f], script.Invocations["InvokeUpdateBlockInstance"].Single().Arguments);
+    }
+
+    [Fact]
+    public void UnityRendererDrawsItsCanvasAndStartsTheBuildInIt()
+    {
+        var container = _page.Find("div.unity-container");
+        var arguments = _unityModule.VerifyInvoke("initializeUnity").Arguments;
+
+        Assert.NotNull(container.QuerySelector("canvas#unity-canvas"));
+        Assert.NotNull(container.QuerySelector("#unity-loading-bar #unity-progress-bar-full"));
+        Assert.Equal(container.GetAttribute("blazor:elementReference"), ((ElementReference)arguments[0]!).Id);
+        Assert.Equal("{\"unityBuildFilesRootPath\":\"unity\",\"serializerType\":\"BlazorJsonBinaryApiSerializer\"}", JsonSerializer.Serialize(arguments[1], JsonSerializerOptions.Web));
     }
 }
