@@ -154,7 +154,7 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
             this.StateHasChanged();
 
             if (_eventHandler != null)
-                _eventHandler.OnRendererInitialized(new RendererInitialized(), this);
+                await _eventHandler.OnRendererInitialized(new RendererInitialized(), this);
         }
 
         public async ValueTask<PerfCheck> InvokePerfCheck(PerfCheck msg) => msg;

@@ -100,6 +100,33 @@ public class BlocksOnGridPageTests : BunitContext
     }
 
     [Fact]
+    public async Task InitializeRendererWaitsForTheControllersHandlerAndPassesOnItsFailure()
+    {
+        var handled = new TaskCompletionSource();
+        var renderer = Render<BlocksOnGridHTMLComponent>(p => p.AddCascadingValue<IBlocksOnGrid3DBlazorController>(new PendingController(handled.Task)));
+
+        var initializing = renderer.InvokeAsync(() => renderer.Instance.InitializeRenderer(new RendererInitializationInfo()).AsTask());
+
+        Assert.False(initializing.IsCompleted);
+        handled.SetException(new InvalidOperationException());
+        await Assert.ThrowsAsync<InvalidOperationException>(() => initializing);
+    }
+
+    /// <summary>
+    /// A controller whose handler for an initialized renderer finishes with the given task.
+    /// </summary>
+    class PendingController(Task handled) : IBlocksOnGrid3DBlazorController
+    {
+        public ValueTask AddRenderer(IBlocksOnGrid3DBlazorRenderer rendererApi) => ValueTask.CompletedTask;
+
+        public ValueTask RemoveRenderer(IBlocksOnGrid3DBlazorRenderer rendererApi) => ValueTask.CompletedTask;
+
+        public ValueTask OnRendererInitialized(RendererInitialized msg, IBlocksOnGrid3DRenderer renderer) => new(handled);
+
+        public ValueTask<TestToBlazor> OnTestToBlazor(TestToBlazor msg) => ValueTask.FromResult(msg);
+    }
+
+    [Fact]
     public async Task TestToBlazorRoundTripsThroughThePageAndPerfCheckEchoes()
     {
         JSInterop.SetupVoid("console.log", "TriggerTestToBlazor is done").SetVoidResult();
