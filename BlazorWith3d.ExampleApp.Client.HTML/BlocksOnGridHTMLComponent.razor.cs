@@ -35,16 +35,16 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
         /// <summary>
         /// Invariant culture keeps the decimal point a dot in CSS whatever the user's locale.
         /// </summary>
-        string ToStringCSS(float val) => val.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        string ToStringCSS(float val) => val.ToString(CultureInfo.InvariantCulture);
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "div");
-            __builder.AddAttribute(1, "class", "my-component");
-            __builder.AddAttribute(2, "style", "width: 500px; \r\n    height: 500px; \r\n    position: relative; \r\n    border: red 1px solid; \r\n    user-select: none; \r\n    background-color: " + ColorUtils.ToCss(_backgroundColor) + ";\r\n    overflow: hidden;");
-            __builder.AddAttribute(3, "b-qnimvsc923");
-            __builder.AddElementReferenceCapture(4, (__value) => {
-                _rendererContainerReference = __value;
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "my-component");
+            builder.AddAttribute(2, "style", "width: 500px; \r\n    height: 500px; \r\n    position: relative; \r\n    border: red 1px solid; \r\n    user-select: none; \r\n    background-color: " + ColorUtils.ToCss(_backgroundColor) + ";\r\n    overflow: hidden;");
+            builder.AddAttribute(3, "b-qnimvsc923");
+            builder.AddElementReferenceCapture(4, (value) => {
+                _rendererContainerReference = value;
             }
             );
 
@@ -54,7 +54,7 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
                 // block of height 2 gets mix 0.5 and rgb 120,120,120. Equal heights give a span of
                 // 0 and the lightest gray.
                 float min = _templates.Values.Select(o => o.Size.Z).Min();
-                float max = _templates.Values.Select(o => o.Size.Z).Max() - min;
+                float span = _templates.Values.Select(o => o.Size.Z).Max() - min;
 
                 var zeroColor = Color.FromArgb(60, 60, 60);
                 var oneColor = Color.FromArgb(180, 180, 180);
@@ -62,21 +62,21 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
                 // KeyNotFoundException.
                 foreach((AddBlockInstance instance, AddBlockTemplate template) in _instances.Select(instance => (instance, _templates[instance.TemplateId])))
                 {
-                    float mix = max == 0 ? 1 : (template.Size.Z - min) / max;
+                    float mix = span == 0 ? 1 : (template.Size.Z - min) / span;
                     Color lerpedColor = ColorUtils.Lerp(zeroColor, oneColor, mix);
 
-                    __builder.OpenElement(5, "div");
-                    __builder.AddAttribute(6, "class", "my-component");
+                    builder.OpenElement(5, "div");
+                    builder.AddAttribute(6, "class", "my-component");
                     // World positions are block centers, so half the size is subtracted. With
                     // scale 50 and offset 5, a 2-wide block at x 0 gets left (0-1+5)*50 = 200px.
                     // Using bottom makes world Y grow upward. An image replaces the gray shade.
-                    __builder.AddAttribute(7, "style", "user-select: none; \r\n                position: absolute; \r\n                width: " + ToStringCSS(template.Size.X * scale) + "px; \r\n                height: " + ToStringCSS(template.Size.Y * scale) + "px; \r\n                background-color: " + (string.IsNullOrEmpty(template.Visuals2dUri) ? ColorUtils.ToCss(lerpedColor) : "") + "; \r\n                left: " + ToStringCSS((instance.Position.X - template.Size.X / 2 + offsetX) * scale) + "px;\r\n                bottom: " + ToStringCSS((instance.Position.Y - template.Size.Y / 2 + offsetY) * scale) + "px;\r\n                background-image: " + (string.IsNullOrEmpty(template.Visuals2dUri) ? "" : $"url({template.Visuals2dUri})") + ";\r\n                background-size: contain;\r\n                rotate: " + ToStringCSS(instance.RotationZ) + "deg;");
-                    __builder.AddAttribute(8, "b-qnimvsc923");
-                    __builder.CloseElement();
+                    builder.AddAttribute(7, "style", "user-select: none; \r\n                position: absolute; \r\n                width: " + ToStringCSS(template.Size.X * scale) + "px; \r\n                height: " + ToStringCSS(template.Size.Y * scale) + "px; \r\n                background-color: " + (string.IsNullOrEmpty(template.Visuals2dUri) ? ColorUtils.ToCss(lerpedColor) : "") + "; \r\n                left: " + ToStringCSS((instance.Position.X - template.Size.X / 2 + offsetX) * scale) + "px;\r\n                bottom: " + ToStringCSS((instance.Position.Y - template.Size.Y / 2 + offsetY) * scale) + "px;\r\n                background-image: " + (string.IsNullOrEmpty(template.Visuals2dUri) ? "" : $"url({template.Visuals2dUri})") + ";\r\n                background-size: contain;\r\n                rotate: " + ToStringCSS(instance.RotationZ) + "deg;");
+                    builder.AddAttribute(8, "b-qnimvsc923");
+                    builder.CloseElement();
                 }
             }
 
-            __builder.CloseElement();
+            builder.CloseElement();
         }
 
         float canvasSizeX, canvasSizeY, scale, offsetX, offsetY;
@@ -100,13 +100,9 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
                 return;
             }
 
-            var jsInteropModuleLazyTask = new Lazy<Task<IJSObjectReference>>(() =>
-                JsRuntime.InvokeAsync<IJSObjectReference>("import",
-                       $"./_content/BlazorWith3d.ExampleApp.Client.HTML/jsInterop.js"
-                       ).AsTask()
-            );
-
-            jsInteropModule = await jsInteropModuleLazyTask.Value;
+            jsInteropModule = await JsRuntime.InvokeAsync<IJSObjectReference>("import",
+                       "./_content/BlazorWith3d.ExampleApp.Client.HTML/jsInterop.js"
+                       );
 
 
             // Assigned before registering, so InitializeRenderer can report back even if the
@@ -254,7 +250,7 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
                                 Matrix4x4.CreateTranslation(new Vector3(offsetX, offsetY, 0f))
                         ),
                         Matrix4x4.CreateScale(new Vector3(scale, scale, 1))
-                    ), out var m_clipToWorld)
+                    ), out var screenToWorld)
             )
             {
                 throw new InvalidOperationException("Non invertable matrix");
@@ -265,13 +261,13 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
             var rayFrom = new Vector3(msg.Screen.X, msg.Screen.Y, 10);
             var rayDir = new Vector3(0, 0, -1);            
 
-            rayFrom = Vector3.Transform(rayFrom, m_clipToWorld);
-            rayDir = Vector3.TransformNormal(rayDir, m_clipToWorld);
+            rayFrom = Vector3.Transform(rayFrom, screenToWorld);
+            rayDir = Vector3.TransformNormal(rayDir, screenToWorld);
 
 
             return new ScreenToWorldRayResponse()
             {
-                Ray = new BlazorWith3d.ExampleApp.Client.Shared.Ray(rayFrom, rayDir)
+                Ray = new Ray(rayFrom, rayDir)
             };
         }
 
