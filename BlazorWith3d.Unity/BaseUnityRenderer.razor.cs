@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 
@@ -16,22 +17,21 @@ public class BaseUnityRenderer : ComponentBase
     protected ElementReference _containerElementReference;
     protected string _unityInitializationJsPath = "./_content/BlazorWith3d.Unity/unityInitialization.js";
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "unity-container");
-        __builder.AddAttribute(2, "style", "width: 500px; height: 500px; position: relative; border: red 1px solid; user-select: none");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "unity-container");
+        builder.AddAttribute(2, "style", "width: 500px; height: 500px; position: relative; border: red 1px solid; user-select: none");
         // Scope attribute that ties this markup to the component's scoped styles; the canvas and
         // loading elements carry the same one.
-        __builder.AddAttribute(3, "b-qjxyl8omyp");
-        __builder.AddElementReferenceCapture(4, (Microsoft.AspNetCore.Components.ElementReference __value) => {
-            _containerElementReference = __value;
-            return;
+        builder.AddAttribute(3, "b-qjxyl8omyp");
+        builder.AddElementReferenceCapture(4, value => {
+            _containerElementReference = value;
         });
         // The fixed ids are looked up by the startup script, so only one instance works per page.
-        __builder.AddMarkupContent(5, "<canvas id=\"unity-canvas\" width=\"100\" height=\"100\" tabindex=\"-1\" b-qjxyl8omyp></canvas>\r\n    ");
-        __builder.AddMarkupContent(6, "<div id=\"unity-loading-bar\" b-qjxyl8omyp><div id=\"unity-logo\" b-qjxyl8omyp></div>\r\n        <div id=\"unity-progress-bar-empty\" b-qjxyl8omyp><div id=\"unity-progress-bar-full\" b-qjxyl8omyp></div></div></div>\r\n    <div id=\"unity-warning\" b-qjxyl8omyp></div>");
-        __builder.CloseElement();
+        builder.AddMarkupContent(5, "<canvas id=\"unity-canvas\" width=\"100\" height=\"100\" tabindex=\"-1\" b-qjxyl8omyp></canvas>\r\n    ");
+        builder.AddMarkupContent(6, "<div id=\"unity-loading-bar\" b-qjxyl8omyp><div id=\"unity-logo\" b-qjxyl8omyp></div>\r\n        <div id=\"unity-progress-bar-empty\" b-qjxyl8omyp><div id=\"unity-progress-bar-full\" b-qjxyl8omyp></div></div></div>\r\n    <div id=\"unity-warning\" b-qjxyl8omyp></div>");
+        builder.CloseElement();
     }
 
     /// <summary>
