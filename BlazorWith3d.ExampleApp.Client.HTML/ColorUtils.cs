@@ -7,7 +7,7 @@ namespace BlazorWith3d.ExampleApp.Client.HTML
     /// </summary>
     public static class ColorUtils
     {
-        public static string ToCss(this System.Drawing.Color c)
+        public static string ToCss(this Color c)
         {
             return $"rgb({c.R}, {c.G}, {c.B});";
         }

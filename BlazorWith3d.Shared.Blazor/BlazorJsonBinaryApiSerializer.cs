@@ -38,8 +38,7 @@ public class BlazorJsonBinaryApiSerializer : IBinaryApiSerializer
 
             // Write the actual size of the JSON string
             var jsonSizeBytes = BitConverter.GetBytes(bytesWritten);
-            var targetWriteSpan = bufferWriterWithArraySegment.WrittenArray;
-            jsonSizeBytes.CopyTo(targetWriteSpan.Slice(currentWrittenCount).AsSpan());
+            jsonSizeBytes.CopyTo(bufferWriterWithArraySegment.WrittenArray.Slice(currentWrittenCount).AsSpan());
         }
         else
         {
